@@ -389,6 +389,7 @@ public class BUcontrolScript : EventLineScript
         }
         stepFlag = arg[5] == "true" ? -1 : 0;
         int stepCount = 0;
+        int fadeNum = System.Array.FindIndex(arg, 2, 3, a => a != "NoChange") - 2;
 
         //画像の配列
         Sprite[] buResources = new Sprite[3];
@@ -479,10 +480,9 @@ public class BUcontrolScript : EventLineScript
                         buSprn[i].color -= new Color(0, 0, 0, minusAlpha);
                     }
                 }
-                // Only portrait 0 decides when the fade-out is finished. If arg[2] is "NoChange",
-                // portrait 0 never fades, so this step moves on only if that portrait is already
-                // at alpha 0.
-                if (buSprn[0].color.a  <= 0)
+                // The first portrait that fades decides when the fade-out is finished; when none
+                // fades, it is finished at once.
+                if (fadeNum < 0 || buSprn[fadeNum].color.a  <= 0)
                 {
                     stepFlag++;
                     //再びアルファ値をゼロにして次へ

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CommonSoundScript : MonoBehaviour
+{
+    public AudioClip[] voCreatureShout;
+
+    void Awake()
+    {
+        @global.commonSound = this;
+    }
+}
