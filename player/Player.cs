@@ -22,7 +22,7 @@ public static class Player
         @global.eventScr.EventCoroutine(args[0]);
         do
         {
-            if (enterCount > 0)
+            if (Volatile.Read(ref enterCount) > 0)
             {
                 Interlocked.Decrement(ref enterCount);
                 Host.Press(KeyCode.Return);
