@@ -66,13 +66,11 @@ namespace UnityEngine
             return asset;
         }
 
-        internal static void Call(MonoBehaviour behaviour, string methodName)
+        // Calls the method by name, private ones too, as Unity does; null when there is none
+        internal static object Call(MonoBehaviour behaviour, string methodName)
         {
             MethodInfo method = behaviour.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (method != null)
-            {
-                method.Invoke(behaviour, null);
-            }
+            return method == null ? null : method.Invoke(behaviour, null);
         }
     }
 
@@ -174,13 +172,13 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName)
         {
-            MethodInfo method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (method == null)
+            IEnumerator body = Host.Call(this, methodName) as IEnumerator;
+            if (body == null)
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started");
                 return null;
             }
-            return StartCoroutine((IEnumerator)method.Invoke(this, null));
+            return StartCoroutine(body);
         }
     }
 
