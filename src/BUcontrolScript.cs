@@ -556,11 +556,9 @@ public class BUcontrolScript : EventLineScript
                 {
                     buSprn[i].color += new Color(0, 0, 0, minusAlpha);
                 }
-                // All three portraits fade back in here, but only the one at index buNum[0] is
-                // checked for reaching alpha 1. In this method buNum[0] is whatever an earlier
-                // Change, AppUp, AppDown or CreatureChange left there, and it is zero if none has
-                // run.
-                if (buSprn[buNum[0]].color.a  >= 1)
+                // All three portraits fade back in here; the first one that faded out decides
+                // when they have reached alpha 1.
+                if (fadeNum < 0 || buSprn[fadeNum].color.a  >= 1)
                 {
                     //アルファ値を１にして次へ
                     for (int i = 0; i < 3; i++)
