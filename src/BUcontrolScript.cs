@@ -106,7 +106,7 @@ public class BUcontrolScript : EventLineScript
                             // slot's base position. For example, "10/-5/0" moves the portrait +10
                             // on x and -5 on y from buPosition. If fewer than three parts are
                             // given, the parse fails.
-                            @global.eventScr.BU[buNum[0]].transform.localPosition = @global.eventScr.buPosition[buNum[0]] + new Vector3((float)int.Parse(buChangePosition[0]), (float)int.Parse(buChangePosition[1]), (float)int.Parse(buChangePosition[2]));
+                            @global.eventScr.BU[buNum[0]].transform.localPosition = @global.eventScr.buPosition[buNum[0]] + new Vector3(int.Parse(buChangePosition[0]), int.Parse(buChangePosition[1]), int.Parse(buChangePosition[2]));
                         }
                         //立ち絵差し替え時の処理メソッド
                         if (arg.Length > 5)
