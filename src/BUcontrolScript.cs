@@ -749,7 +749,7 @@ public class BUcontrolScript : EventLineScript
         buObj[buNum[0]].gameObject.transform.localScale = new Vector3(1, 1, 1);
 
         //アルファ値をゼロにして非表示にする
-        buSprn[buNum[0]].color = new Color(1, 1, 1, 0);
+        buSprn[buNum[0]].color = @global.colorTransparent;
         MyEnd();
     }
 
